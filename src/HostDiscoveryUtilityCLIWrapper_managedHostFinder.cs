@@ -342,11 +342,11 @@ namespace HostDiscoveryUtilityCLIWrapper
            /// Lets a derived class raise the event with its own sender and arguments; does nothing
            /// when no handler is attached.
            /// </summary>
-           protected void raise_OnStartDiscoveryEvent(object value0, StartDiscoveryEventArgs value1)
+           protected void raise_OnStartDiscoveryEvent(object sender, StartDiscoveryEventArgs e)
            {
              StartDiscoveryEvent handler = startDiscoveryHandler;
              if (handler != null) {
-                handler(value0, value1);
+                handler(sender, e);
              }
  
 	  }
@@ -366,11 +366,11 @@ namespace HostDiscoveryUtilityCLIWrapper
 	      }
 	   }
 
-           protected void raise_OnStopDiscoveryEvent(object value0, StopDiscoveryEventArgs value1)
+           protected void raise_OnStopDiscoveryEvent(object sender, StopDiscoveryEventArgs e)
            {
              StopDiscoveryEvent handler = stopDiscoveryHandler;
              if (handler != null) {
-                handler(value0, value1);
+                handler(sender, e);
              }
  
 	  }
@@ -390,11 +390,11 @@ namespace HostDiscoveryUtilityCLIWrapper
 	      }
 	   }
 
-           protected void raise_OnHostDiscoveredEvent(object value0, HostDiscoveredEventArgs value1)
+           protected void raise_OnHostDiscoveredEvent(object sender, HostDiscoveredEventArgs e)
            {
              HostDiscoveredEvent handler = hostDiscoveredHandler;
              if (handler != null) {
-                handler(value0, value1);
+                handler(sender, e);
              }
   
 	  }
@@ -414,11 +414,11 @@ namespace HostDiscoveryUtilityCLIWrapper
 	      }
 	   }
 
-           protected void raise_OnDiscoveryCompletedEvent(object value0, DiscoveryCompletedEventArgs value1)
+           protected void raise_OnDiscoveryCompletedEvent(object sender, DiscoveryCompletedEventArgs e)
            {
              DiscoveryCompletedEvent handler = discoveryCompletedHandler;
              if (handler != null) {
-                handler(value0, value1);
+                handler(sender, e);
              }
   
 	  }
