@@ -267,33 +267,32 @@ namespace HostDiscoveryUtilityCLIWrapper
               char* hostChars, friendlyChars, modelChars;
 
               HostDiscoveredEventArgs E = new HostDiscoveredEventArgs();
-              text = (NativeStringData*)HostInformation;
-              // If the 32-bit value 20 bytes into a field is 8 or more, the field's first
-              // pointer-sized slot points to the characters; otherwise the characters are stored
-              // inline at the field's start.
-              if (8u <= *(uint*)((byte*)text + 20)) {
-                 hostChars = *(char**)text;
+              text = &HostInformation->HostIP;
+              // If a field's Capacity is 8 or more, its Pointer points to the characters; otherwise
+              // the characters are stored inline in its Buffer.
+              if (8u <= text->Capacity) {
+                 hostChars = text->Pointer;
               } else {
-                 hostChars = (char*)text;
+                 hostChars = text->Buffer;
               }
               // Copies up to the first null character, so the managed string stays valid after the
               // native record is freed.
               E.HostIP = new System.String(hostChars);
               // The friendly-name field follows the host-address field, 24 bytes after the start
               // of the record.
-              text = (NativeStringData*)((byte*)HostInformation + 24);
-              if (8u <= *(uint*)((byte*)text + 20)) {
-                 friendlyChars = *(char**)text;
+              text = &HostInformation->FriendlyName;
+              if (8u <= text->Capacity) {
+                 friendlyChars = text->Pointer;
               } else {
-                 friendlyChars = (char*)text;
+                 friendlyChars = text->Buffer;
               }
               E.FriendlyName = new System.String(friendlyChars);
               // The model-name field starts 48 bytes into the record, after the other two fields.
-              text = (NativeStringData*)((byte*)HostInformation + 48);
-              if (8u <= *(uint*)((byte*)text + 20)) {
-                 modelChars = *(char**)text;
+              text = &HostInformation->ModelName;
+              if (8u <= text->Capacity) {
+                 modelChars = text->Pointer;
               } else {
-                 modelChars = (char*)text;
+                 modelChars = text->Buffer;
               }
               E.ModelName = new System.String(modelChars);
               HostDiscoveredEvent handler;
