@@ -277,7 +277,7 @@ namespace HostDiscoveryUtilityCLIWrapper
               }
               // Copies up to the first null character, so the managed string stays valid after the
               // native record is freed.
-              E.HostIP = new System.String(hostChars);
+              E.HostIP = new string(hostChars);
               // The friendly-name field follows the host-address field, 24 bytes after the start
               // of the record.
               text = &HostInformation->FriendlyName;
@@ -286,7 +286,7 @@ namespace HostDiscoveryUtilityCLIWrapper
               } else {
                  friendlyChars = text->Buffer;
               }
-              E.FriendlyName = new System.String(friendlyChars);
+              E.FriendlyName = new string(friendlyChars);
               // The model-name field starts 48 bytes into the record, after the other two fields.
               text = &HostInformation->ModelName;
               if (8u <= text->Capacity) {
@@ -294,7 +294,7 @@ namespace HostDiscoveryUtilityCLIWrapper
               } else {
                  modelChars = text->Buffer;
               }
-              E.ModelName = new System.String(modelChars);
+              E.ModelName = new string(modelChars);
               HostDiscoveredEvent handler;
               // Copied to a local so a concurrent unsubscribe cannot null the delegate between the
               // check and the call.
