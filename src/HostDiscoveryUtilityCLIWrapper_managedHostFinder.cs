@@ -174,8 +174,6 @@ namespace HostDiscoveryUtilityCLIWrapper
            /// </summary>
            public ManagedHostFinder(ManagedHostFinder managedHostFinder)
            {
-              m_pHostFinder = null;
-              m_pHostDiscoveryCallback = null;
               m_pHostFinder = managedHostFinder.m_pHostFinder;
               m_pHostDiscoveryCallback = managedHostFinder.m_pHostDiscoveryCallback;
               m_strFilterText = managedHostFinder.m_strFilterText;
@@ -186,8 +184,6 @@ namespace HostDiscoveryUtilityCLIWrapper
 	   {
 	      m_pHostFinder = null;
 	      m_pHostDiscoveryCallback = null;
-	      m_pHostDiscoveryCallback  = null;
-	      m_pHostFinder = null;
 
 	      // Default filter applied until SetSearchFilter replaces it.
 	      m_strFilterText = "[Signage]";
