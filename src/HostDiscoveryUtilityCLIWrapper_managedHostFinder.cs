@@ -193,7 +193,7 @@ namespace HostDiscoveryUtilityCLIWrapper
               this.Uninitialize();
            }
 
-	   private void privateCleanup()
+	   private void FinalizerCleanup()
            {
               this.Uninitialize();
            }
@@ -431,7 +431,7 @@ namespace HostDiscoveryUtilityCLIWrapper
              }
              else
              {
-                this.privateCleanup();
+                this.FinalizerCleanup();
              }
           }
 
